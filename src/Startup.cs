@@ -24,7 +24,7 @@ namespace TalteTor
         {
             //Define LOG file
             string currentDirectory = Directory.GetCurrentDirectory();
-            loggerFactory.AddFile(currentDirectory + @"\ZalvilorLogs\ZalvilorLog.txt");
+            loggerFactory.AddFile(Path.Combine(currentDirectory, "ZalvilorLogs", "ZalvilorLog.txt"));
 
             if (env.IsDevelopment())
             {
