@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using TalteTor.Pages.Models;
 using Xunit;
 
 namespace TalteTor.Tests
@@ -21,7 +23,7 @@ namespace TalteTor.Tests
 
             string folderNou = Path.Combine(gazda.Folder, "Casa2");
             string fisierSetari = Path.Combine(gazda.Folder, "ZalvilorSetari.txt");
-            string url = Pages.Models.SetariStrings.UrlZalvilorToRedirect;
+            string url = SetariStrings.UrlZalvilorToRedirect;
             var formular = new Dictionary<string, string>
             {
                 ["__RequestVerificationToken"] = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value,
@@ -41,9 +43,30 @@ namespace TalteTor.Tests
             raspuns.EnsureSuccessStatusCode();
 
             Assert.Equal(new[] { "Casa7", "operator", "secret", "0;operator;secret;1;", folderNou, fisierSetari, url,
-                "ONLINE_", "ERROR_", "Log_" }, File.ReadAllLines(fisierSetari));
+                "ONLINE_", "ERROR_", "Log_", "Istoric" }, File.ReadAllLines(fisierSetari));
             Assert.True(Directory.Exists(Path.Combine(folderNou, "Istoric")));
             Assert.Contains("name=\"LinieComanda\" value=\"0;operator;secret;1;\"", await raspuns.Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public void SetarileScriseSuntCititeInapoiDupaRepornire()
+        {
+            using var gazda = new GazdaTalteTor();
+            SetariStrings.User = "operator";
+            SetariStrings.PrefixNumeFisierLog = "Jurnal_";
+            SetariStrings.SubfolderHistory = "Istoric";
+            new SetariManagement().WriteSetari();
+            var scrise = Valori();
+            var cititor = new SetariManagement();
+            foreach (var p in typeof(SetariStrings).GetProperties())
+                p.SetValue(null, "altceva");
+
+            cititor.ReadSetari();
+
+            Assert.Equal(scrise, Valori());
+            Assert.Equal("0;operator;0;1;", SetariStrings.LinieComanda);
+        }
+
+        static object[] Valori() => Array.ConvertAll(typeof(SetariStrings).GetProperties(), p => p.GetValue(null));
     }
 }

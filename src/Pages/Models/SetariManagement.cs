@@ -46,6 +46,7 @@ namespace TalteTor.Pages.Models
                         SetariStrings.PrefixNumeFisierCasaMarcat = sr.ReadLine();
                         SetariStrings.PrefixNumeFisierEroare = sr.ReadLine();
                         SetariStrings.PrefixNumeFisierLog = sr.ReadLine();
+                        SetariStrings.SubfolderHistory = sr.ReadLine();
                     }
                 }
             }
@@ -78,6 +79,7 @@ namespace TalteTor.Pages.Models
                     sw.WriteLine(SetariStrings.PrefixNumeFisierCasaMarcat);
                     sw.WriteLine(SetariStrings.PrefixNumeFisierEroare);
                     sw.WriteLine(SetariStrings.PrefixNumeFisierLog);
+                    sw.WriteLine(SetariStrings.SubfolderHistory);
                 }
             }
             catch (IOException ex)
