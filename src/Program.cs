@@ -42,6 +42,8 @@ namespace TalteTor
         .ConfigureServices((hostContext, services) =>
         {
             services.AddHostedService<VerificaFisiereWinService>();
+            if (hostContext.HostingEnvironment.IsDevelopment())
+                services.AddHostedService<ServiceB>();
         })
         .ConfigureWebHostDefaults(webBuilder =>
         {

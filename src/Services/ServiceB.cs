@@ -56,9 +56,7 @@ namespace TalteTor.Services
 
                 string numeFinal = Path.Combine(FolderFisiereCasaMarcat, nume);
 
-                File.Move(fisier, numeFinal, true);
-
-                using (StreamWriter fs = File.CreateText(numeFinal))
+                using (StreamWriter fs = File.CreateText(fisier))
                 {
                     int nrRandom = rng.Next(0, 100);
                     if(nrRandom>50)
@@ -74,6 +72,8 @@ namespace TalteTor.Services
                         fs.WriteLine("Eroare - data la simulare");
                     }
                 }
+
+                File.Move(fisier, numeFinal, true);
             }
         }
     }
