@@ -36,10 +36,7 @@ namespace TalteTor.Tests
             _mediu = mediu;
             Directory.CreateDirectory(Folder);
 
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-            tcp.Stop();
+            int port = PortLiber();
             _ascultator.Prefixes.Add($"http://127.0.0.1:{port}/");
             _ascultator.Start();
             Task.Run(Asculta);
@@ -94,6 +91,15 @@ namespace TalteTor.Tests
             FisierDialogCasaMarcat gasit = null;
             Asteapta(() => (gasit = Primite.FirstOrDefault(f => f.TranzactieId == tranzactieId && conditie(f))) != null);
             return gasit;
+        }
+
+        public static int PortLiber()
+        {
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+            tcp.Stop();
+            return port;
         }
 
         public static void Asteapta(Func<bool> conditie)

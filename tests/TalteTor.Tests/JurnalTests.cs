@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace TalteTor.Tests
@@ -7,7 +8,7 @@ namespace TalteTor.Tests
     public class JurnalTests
     {
         [Fact]
-        public void PornireaScrieJurnalulSiStergeJurnaleleVechi()
+        public async Task PornireaScrieJurnalulSiStergeJurnaleleVechi()
         {
             using var gazda = new GazdaTalteTor();
             string jurnale = Path.Combine(gazda.Folder, "ZalvilorLogs");
@@ -17,7 +18,7 @@ namespace TalteTor.Tests
             File.SetLastAccessTime(vechi, DateTime.Now.AddMonths(-4));
             string jurnal = Path.Combine(jurnale, "ZalvilorLog-" + DateTime.Now.ToString("yyyyMMdd") + ".txt");
 
-            gazda.CreateClient().GetAsync("/").Wait();
+            await gazda.CreateClient().GetAsync("/");
 
             GazdaTalteTor.Asteapta(() => Citeste(jurnal).Contains("TalteTor.Pages.IndexModel.OnGet"));
             Assert.Contains("TalteTor.Pages.IndexModel.OnGet", Citeste(jurnal));
