@@ -61,7 +61,11 @@ namespace TalteTor.Services
                 string numeFisier = Path.GetFileName(fisier);
                 string numeFisierfaraExtensie = Path.GetFileNameWithoutExtension(fisier);
                 string guidStr = numeFisierfaraExtensie.Replace(SetariStrings.PrefixNumeFisierCasaMarcat, "");
-                Guid tranzactieId = new Guid(guidStr);
+                Guid tranzactieId;
+                if (!Guid.TryParse(guidStr, out tranzactieId))
+                {
+                    continue;
+                }
 
                 FisierDialogCasaMarcat fDialog = new FisierDialogCasaMarcat()
                 {

@@ -19,6 +19,7 @@ namespace TalteTor.Tests
             File.WriteAllLines(Path.Combine(casa, "ERROR_" + reusit.ToString("N") + ".txt"), new[] { "0;1;", "Bon emis" });
             File.WriteAllLines(Path.Combine(casa, "ERROR_" + esuat.ToString("N") + ".txt"), new[] { "1;0;", "Hartie terminata" });
             File.WriteAllText(Path.Combine(casa, "ERROR_faraGuid.txt"), "1;");
+            File.WriteAllText(Path.Combine(casa, "ONLINE_faraGuid.txt"), "0;1;0;1;");
             File.WriteAllText(Path.Combine(casa, "Log_1.txt"), "jurnal");
             string vechi = Path.Combine(history, "vechi.txt");
             File.WriteAllText(vechi, "");
@@ -34,7 +35,8 @@ namespace TalteTor.Tests
             GazdaTalteTor.Asteapta(() => File.Exists(Path.Combine(history, "Log_1.txt")));
             Assert.Equal(new[] { "ERROR_" + esuat.ToString("N") + ".txt", "ERROR_" + reusit.ToString("N") + ".txt", "ERROR_faraGuid.txt", "Log_1.txt" }.Order(),
                 Array.ConvertAll(Directory.GetFiles(history), Path.GetFileName).Order());
-            Assert.Equal(new[] { "ONLINE_" + trimis.ToString("N") + ".txt" }, Array.ConvertAll(Directory.GetFiles(casa), Path.GetFileName));
+            Assert.Equal(new[] { "ONLINE_" + trimis.ToString("N") + ".txt", "ONLINE_faraGuid.txt" }.Order(),
+                Array.ConvertAll(Directory.GetFiles(casa), Path.GetFileName).Order());
         }
     }
 }
