@@ -16,11 +16,12 @@ namespace TalteTor.Shared
             fDialog.CodCasaMarcat = SetariStrings.CodCasaMarcat;
 
             string jsonString = JsonSerializer.Serialize<FisierDialogCasaMarcat>(fDialog);
-            var httpContent = new StringContent(jsonString, Encoding.UTF8, "application/json");
+            using var httpContent = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
             try
             {
-                var response = _httpClient.PostAsync(SetariStrings.UrlZalvilorToRedirect, httpContent);
+                using var response = _httpClient.PostAsync(SetariStrings.UrlZalvilorToRedirect, httpContent).GetAwaiter().GetResult();
+                response.EnsureSuccessStatusCode();
             }
             catch (Exception ex)
             {

@@ -25,7 +25,7 @@ namespace TalteTor.Tests
             Assert.False(File.Exists(vechi));
         }
 
-        static string Citeste(string fisier)
+        internal static string Citeste(string fisier)
         {
             if (!File.Exists(fisier))
                 return "";

@@ -54,6 +54,19 @@ namespace TalteTor.Tests
         }
 
         [Fact]
+        public async Task StatusulCareNuAjungeLaZalvilorEsteJurnalizat()
+        {
+            using var gazda = new GazdaTalteTor();
+            SetariStrings.UrlZalvilorToRedirect = $"http://127.0.0.1:{GazdaTalteTor.PortLiber()}/CasaMarcat/UpdateStateFromLocal";
+            string jurnal = Path.Combine(gazda.Folder, "ZalvilorLogs", "ZalvilorLog-" + DateTime.Now.ToString("yyyyMMdd") + ".txt");
+
+            (await gazda.CreateClient().GetAsync($"/PostTranzactie?tranzactieId={Guid.NewGuid()}&comenzi=%5B%221%3Ba%22%5D")).EnsureSuccessStatusCode();
+
+            GazdaTalteTor.Asteapta(() => JurnalTests.Citeste(jurnal).Contains("EROARE - "));
+            Assert.Contains("EROARE - ", JurnalTests.Citeste(jurnal));
+        }
+
+        [Fact]
         public async Task CerereaFaraComenziAjungePePaginaDeEroare()
         {
             using var gazda = new GazdaTalteTor();
