@@ -129,13 +129,13 @@ namespace TalteTor.Services
                         string numeFisierNou = Path.Combine(dirHistory, numeFisier);
                         File.Move(fisier, numeFisierNou, true);
                         fDialog.NumeFisier = numeFisierNou;
+
+                        DialogCuZalvilor.TrimiteStatusFisierLaZalvilor(fDialog, Logger);
                     }
                     catch (Exception ex)
                     {
                         Logger.LogError("proceseaza fisiere consumate de CM-> " + ex.Message);
                     }
-
-                    DialogCuZalvilor.TrimiteStatusFisierLaZalvilor(fDialog, Logger);
                 }
                 else
                 {
