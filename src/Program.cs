@@ -28,10 +28,9 @@ namespace TalteTor
             SetariStrings.SubfolderHistory = "History";
             SetariStrings.PrefixNumeFisierLog = "Log_";
 
-            string currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            SetariManagement xfacHelpersXmlSeriHelper = new SetariManagement();
-            xfacHelpersXmlSeriHelper.ReadSetari();
+            SetariManagement sMgn = new SetariManagement();
+            sMgn.ReadSetari();
 
             await CreateHostBuilder(args).Build().RunAsync();
         }
