@@ -77,7 +77,7 @@ namespace TalteTor.Pages
 
         public IActionResult OnPostSetariAsync(string codCasaMarcat, string user, string parola, string linieComanda,
             string folderCasaMarcat, string numeFisierSetari, string urlZalvilorToRedirect,
-            string prefixNumeFisierCasaMarcat, string prefixNumeFisierEroare, string SubfolderHistory,
+            string prefixNumeFisierCasaMarcat, string prefixNumeFisierEroare, string subfolderHistory,
             string prefixNumeFisierLog)
         {
             SetariStrings.CodCasaMarcat = codCasaMarcat;
@@ -97,9 +97,9 @@ namespace TalteTor.Pages
             SetariStrings.PrefixNumeFisierEroare = prefixNumeFisierEroare;
             SetariStrings.PrefixNumeFisierLog = prefixNumeFisierLog;
 
-            if(!SetariStrings.SubfolderHistory.Equals(SubfolderHistory))
+            if(!SetariStrings.SubfolderHistory.Equals(subfolderHistory))
             {
-                SetariStrings.SubfolderHistory=SubfolderHistory;
+                SetariStrings.SubfolderHistory=subfolderHistory;
                 Directory.CreateDirectory(Path.Combine(SetariStrings.FolderCasaMarcat, SetariStrings.SubfolderHistory));
             }
 
